@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json;
 using Nimbus.Core.Helpers;
 using Nimbus.Core.Models;
 using Nimbus.Core.Services;
@@ -72,8 +73,8 @@ namespace Nimbus.Core.Tests
 
         private void CheckForUpgrade(string version, int lastUpdatedDays, int applyWithinDays, string downloadPath)
         {
-            File.WriteAllText(Path.Combine(_daemon.Folder, "upgrade.json"), "{ \"lastUpdated\": \"" + DateTime.Now.AddDays(lastUpdatedDays).ToString("s")
-                + "\", \"version\": \"" + version + "\", \"applyWithinDays\": " + applyWithinDays + ", \"downloadPath\": \"" + downloadPath + "\" }");
+            var upgrade = new VersionUpgrade { lastUpdated = DateTime.Now.AddDays(lastUpdatedDays), version = version, applyWithinDays = applyWithinDays, downloadPath = downloadPath };
+            File.WriteAllText(Path.Combine(_daemon.Folder, "upgrade.json"), JsonConvert.SerializeObject(upgrade));
             VersionHelper.UpgradeAvaliable = VersionHelper.UpgradeRequired = false;
             VersionHelper.DaysRemaining = 0;
             VersionHelper.DownloadUrl = null;
