@@ -21,11 +21,15 @@ namespace Nimbus.Example
                     Console.WriteLine("apikey: " + SettingsHelper.ReadSetting("apikey"));
                     break;
                 case "status":
+                {
+                    var service = CreateService();
                     Console.WriteLine("server: " + ServerInUse());
-                    Console.WriteLine("running: " + CreateService().IsNimbusRunning());
-                    Console.WriteLine("token ok: " + CreateService().IsNimbusTokenOk());
+                    Console.WriteLine("running: " + service.IsNimbusRunning());
+                    Console.WriteLine("token ok: " + service.IsNimbusTokenOk());
                     break;
+                }
                 case "addressbook":
+                {
                     var service = CreateService();
                     var entries = service.GetAddressBookEntries();
                     if (entries == null)
@@ -36,6 +40,7 @@ namespace Nimbus.Example
                         Console.WriteLine(item + " (" + item.ProfileIdentifier + ") online: " + service.IsEndpointOnline(entry.ProfileIdentifier));
                     }
                     break;
+                }
                 case "liteaccounts":
                     var accounts = CreateService().GetLiteAccounts();
                     if (accounts == null)
