@@ -61,10 +61,12 @@ namespace Nimbus.Core.Tests
             Assert.InRange(VersionHelper.DaysRemaining, 8.9, 9.0);
             Assert.Equal("http://localhost/new.msi", VersionHelper.DownloadUrl);
 
-            CheckForUpgrade(VersionHelper.GetVersionNumber(), -20, 10, "http://localhost/new.msi");
-            Assert.False(VersionHelper.UpgradeAvaliable);
-            Assert.True(VersionHelper.UpgradeRequired);
+            CheckForUpgrade("9.9.9.9", -20, 10, "http://localhost/new.msi");
+            Assert.True(VersionHelper.UpgradeAvaliable && VersionHelper.UpgradeRequired);
             Assert.True(VersionHelper.DaysRemaining < 0);
+
+            CheckForUpgrade(VersionHelper.GetVersionNumber(), -20, 10, "http://localhost/new.msi");
+            Assert.False(VersionHelper.UpgradeAvaliable || VersionHelper.UpgradeRequired);
 
             CheckForUpgrade("9.9.9.9", -20, 10, "ftp://localhost/new.msi");
             Assert.False(VersionHelper.UpgradeAvaliable || VersionHelper.UpgradeRequired);

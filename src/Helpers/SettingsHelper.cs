@@ -47,7 +47,7 @@ namespace Nimbus.Core.Helpers
                 if (SettingsFileExists())
                 {
                     string json = File.ReadAllText(SettingsFilePath());
-                    settings = JsonConvert.DeserializeObject<Settings>(json);
+                    settings = JsonConvert.DeserializeObject<Settings>(json) ?? settings;
                 }
                 switch (key.ToLower())
                 {

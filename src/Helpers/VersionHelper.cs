@@ -20,7 +20,7 @@ namespace Nimbus.Core.Helpers
             string currentVersion = "0.0.0.0";
             string versionPath = Path.Combine(GetWorkingDirectory(), NimbusOfficeConstants.VersionNumberFile);
             if (File.Exists(versionPath))
-                currentVersion = File.ReadAllText(versionPath);
+                currentVersion = File.ReadAllText(versionPath).Trim();
             return currentVersion;
         }
 
@@ -32,15 +32,14 @@ namespace Nimbus.Core.Helpers
                 if (version == null)
                     return;
                
-                // Any difference in the version string, even whitespace from the text file, marks
-                // an upgrade as available.
+                // Any difference in the version string marks an upgrade as available.
                 if(version.version != GetVersionNumber())
                     UpgradeAvaliable = true;
                 
-                // For example, lastUpdated plus 14 days sets the deadline, and once it passes the
-                // upgrade becomes required.
+                // For example, lastUpdated plus 14 days sets the deadline, and once it passes an
+                // available upgrade becomes required.
                 DateTime dateLimit = version.lastUpdated.AddDays(version.applyWithinDays);
-                if (DateTime.Now > dateLimit)
+                if (UpgradeAvaliable && DateTime.Now > dateLimit)
                     UpgradeRequired = true;
 
                 // Goes negative once the deadline has passed.
@@ -59,14 +58,16 @@ namespace Nimbus.Core.Helpers
         {
             var upgradeInformationUrl = GetUpgradeInformationUrl();
 
-            var client = new WebClient();
-            // TLS 1.2 is forced process-wide before the download.
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            var jsonFile = client.DownloadString(upgradeInformationUrl);
-            // A reply without any URL text is treated as no upgrade data at all.
-            if (!jsonFile.Contains("http"))  //Did we actually get hold of a file
-                return null;
-            return JsonConvert.DeserializeObject<VersionUpgrade>(jsonFile);
+            using (var client = new WebClient())
+            {
+                // TLS 1.2 is forced process-wide before the download.
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                var jsonFile = client.DownloadString(upgradeInformationUrl);
+                // A reply without any URL text is treated as no upgrade data at all.
+                if (!jsonFile.Contains("http"))  //Did we actually get hold of a file
+                    return null;
+                return JsonConvert.DeserializeObject<VersionUpgrade>(jsonFile);
+            }
         }
 
         private static string GetUpgradeInformationUrl()
