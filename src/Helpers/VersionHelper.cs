@@ -83,11 +83,10 @@ namespace Nimbus.Core.Helpers
         private static string GetWorkingDirectory()
         {
             Assembly currentAssembly = Assembly.GetExecutingAssembly();
-            string location = currentAssembly.Location;
             // CodeBase gives the original load location rather than a shadow copy, so the text
             // files are found beside the installed assembly.
             Uri uri = new Uri(currentAssembly.CodeBase);
-            return Path.GetDirectoryName(uri.LocalPath.ToString());
+            return Path.GetDirectoryName(uri.LocalPath);
         }
     }
 }
