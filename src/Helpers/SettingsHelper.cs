@@ -58,8 +58,7 @@ namespace Nimbus.Core.Helpers
                         settings.ApiKey = value;
                         break;
                 }
-                string everything = JsonConvert.SerializeObject(settings, Newtonsoft.Json.Formatting.Indented);
-                File.WriteAllText(SettingsFilePath(), everything);
+                File.WriteAllText(SettingsFilePath(), JsonConvert.SerializeObject(settings, Newtonsoft.Json.Formatting.Indented));
             }
             catch (Exception)
             {
