@@ -28,23 +28,23 @@ namespace Nimbus.Core.Helpers
         {
             try
             {
-                var version = GetVersionUpgradeData();
-                if (version == null)
+                var upgrade = GetVersionUpgradeData();
+                if (upgrade == null)
                     return;
                
                 // Any difference in the version string marks an upgrade as available.
-                if(version.version != GetVersionNumber())
+                if(upgrade.version != GetVersionNumber())
                     UpgradeAvaliable = true;
                 
                 // For example, lastUpdated plus 14 days sets the deadline, and once it passes an
                 // available upgrade becomes required.
-                DateTime dateLimit = version.lastUpdated.AddDays(version.applyWithinDays);
+                DateTime dateLimit = upgrade.lastUpdated.AddDays(upgrade.applyWithinDays);
                 if (UpgradeAvaliable && DateTime.Now > dateLimit)
                     UpgradeRequired = true;
 
                 // Goes negative once the deadline has passed.
                 DaysRemaining = (dateLimit - DateTime.Now).TotalDays;
-                DownloadUrl = version.downloadPath;
+                DownloadUrl = upgrade.downloadPath;
             }
             catch
             {
