@@ -106,11 +106,11 @@ public class RestSharpNimbusService : INimbusService
     {
         // Setting the process-wide TLS and certificate handlers affects every connection in the
         // AppDomain, and each new instance adds one more callback.
-        var _restClient = new RestClient(_server);
+        var restClient = new RestClient(_server);
         //Enable TLS 1.2 support
         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
         ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-        return _restClient;
+        return restClient;
     }
 
     /// <summary>
